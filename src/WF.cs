@@ -406,6 +406,16 @@ namespace RenbeVel.WalkForwardOptimization
                         break;
 
                     case "Drawdown":
+                        double drawdown = 0d;
+                        foreach (Position pos in p.si.positions)
+                        {
+                            numer += pos.NetProfit; //running profit
+                            if (numer > denom)
+                                denom = numer; //peak
+                            if (denom - numer > drawdown)
+                                drawdown = denom - numer;
+                        }
+                        mr.Add(drawdown, p);
                         break;  //can't use result.Metrics for anything beyond portfolio [not yet anyway]?
 
                     case "Net Profit": //highest
