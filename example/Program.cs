@@ -26,8 +26,9 @@ static class Program
         Bars bars = new Bars(Path.GetFileNameWithoutExtension(args[1]), BarScale.Daily, 1);
         foreach (string line in File.ReadAllLines(args[1]).Skip(1))
         {
-            double[] v = line.Split(',').Skip(1).Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-            bars.Add(DateTime.Parse(line.Split(',')[0], CultureInfo.InvariantCulture), v[0], v[1], v[2], v[3], v[4]);
+            string[] f = line.Split(',');
+            double[] v = f.Skip(1).Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            bars.Add(DateTime.Parse(f[0], CultureInfo.InvariantCulture), v[0], v[1], v[2], v[3], v[4]);
         }
 
         TradingSystemExecutor tse = new TradingSystemExecutor { PosSize = new PositionSize() };

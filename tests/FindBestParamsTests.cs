@@ -9,7 +9,7 @@ public class FindBestParamsTests
 {
     static ParmInfo Run(double parm, double apr, double netProfit, double perBar, params double[] profits)
     {
-        List<Position> positions = profits.Select(x => new Position { Shares = 1, ExitPrice = x, Active = false }).ToList();
+        List<Position> positions = profits.Select(x => new Position { Shares = 1, ExitPrice = x }).ToList();
         return new ParmInfo(new List<double> { parm }, new SysInfo(apr, netProfit, perBar, positions, new List<Alert>()));
     }
 
