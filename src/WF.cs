@@ -181,8 +181,7 @@ namespace RenbeVel.WalkForwardOptimization
 
             foreach (double x in parms)
             {
-                double y = (double)x;
-                sb.Append(y.ToString() + ",");
+                sb.Append(x.ToString() + ",");
             }
             sb.Remove(sb.Length - 1, 1); // remove trailing comma
             return "WFO Params: " + sb.ToString();
