@@ -19,7 +19,7 @@ namespace RenbeVel.WalkForwardOptimization
         int tradeBars;
         string metric;
         PositionSize posSize;
-        bool exitonLastBar;
+        bool exitOnLastBar;
 
         private List<RunInfo> runInfoList = new List<RunInfo>();
         private int CurRunIndex = 0;
@@ -51,7 +51,7 @@ namespace RenbeVel.WalkForwardOptimization
             tradeBars = TradeBars;
             metric = Metric;
             posSize = PosSize;
-            exitonLastBar = ExitOnLastBar;
+            exitOnLastBar = ExitOnLastBar;
         }
 
         internal void Optimize()
@@ -65,8 +65,8 @@ namespace RenbeVel.WalkForwardOptimization
                 ri.StartTrade = idxOptStart + 1;
                 ri.EndTrade = idxOptStart + tradeBars;
                 if (ri.EndTrade > idxOptStop) ri.EndTrade = idxOptStop - 1;
-                ri.Endopt = ri.StartTrade - 1;
-                ri.StartOpt = ri.Endopt - optBars;
+                ri.EndOpt = ri.StartTrade - 1;
+                ri.StartOpt = ri.EndOpt - optBars;
                 ri.b = ws.Bars; 
 
                 runInfoList.Add(ri);
@@ -138,7 +138,7 @@ namespace RenbeVel.WalkForwardOptimization
                     if (!p.Active)
                     {
                         int exitBar = p.ExitBar;
-                        if ((exitBar > ri.EndTrade) && exitonLastBar)
+                        if ((exitBar > ri.EndTrade) && exitOnLastBar)
                             ws.ExitAtMarket(ri.EndTrade, ws.LastPosition, "WFO: End Trade Period");
                         else
                         {
@@ -284,7 +284,7 @@ namespace RenbeVel.WalkForwardOptimization
 
                     //specify backtest range
                     ws.GetType().GetField("firstBarToTrade").SetValue(ws, ri.StartOpt);
-                    ws.GetType().GetField("lastBarToTrade").SetValue(ws, ri.Endopt);
+                    ws.GetType().GetField("lastBarToTrade").SetValue(ws, ri.EndOpt);
                     //run the backtest
                     tse.Execute(ws, ri.b);
 
@@ -379,7 +379,7 @@ namespace RenbeVel.WalkForwardOptimization
         public List<ParmInfo> results = new List<ParmInfo>();
 
         public int StartOpt;
-        public int Endopt;
+        public int EndOpt;
         public int StartTrade;
         public int EndTrade;
         public Bars b;
